@@ -1,0 +1,9 @@
+namespace UConnector.Config
+{
+    public enum Required
+    {
+        Yes,
+        No,
+        Notset
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace UConnector.Framework
+{
+    public interface IExceptionNotifier
+    {
+        void Notify(Exception exception);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace UConnector.Framework
+{
+    public interface IMetadata
+    {
+        IDictionary<string, object> Meta { get; set; }
+    }
+}

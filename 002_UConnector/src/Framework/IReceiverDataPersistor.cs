@@ -1,0 +1,7 @@
+namespace UConnector.Framework
+{
+    public interface IReceiverDataPersistor
+    {
+        void Persist(object data);
+    }
+}

@@ -1,0 +1,7 @@
+namespace UConnector.Framework
+{
+    public interface ISendRetryQueueFactory
+    {
+        ISendRetryQueue Create();
+    }
+}

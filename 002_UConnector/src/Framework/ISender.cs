@@ -1,0 +1,10 @@
+using UConnector.Attributes;
+
+namespace UConnector.Framework
+{
+    [InOut]
+    public interface ISender<T> : ISender
+    {
+        void Send(T input);
+    }
+}

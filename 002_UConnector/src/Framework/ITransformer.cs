@@ -1,0 +1,11 @@
+using UConnector.Attributes;
+
+namespace UConnector.Framework
+{
+    [InOut]
+    public interface ITransformer<in TIn, out TOut> : ITransformer
+    {
+        TOut Execute(TIn input);
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace UConnector.Framework
+{
+    public interface ITypePersistor
+    {
+        void Persist(object obj, string directoryPath);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace UConnector.Framework
+{
+    public interface ITypePersistorLocator
+    {
+        ITypePersistor LocateTypePersistor(Type type);
+    }
+}

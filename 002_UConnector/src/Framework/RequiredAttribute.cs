@@ -1,0 +1,12 @@
+using System;
+
+namespace UConnector.Framework
+{
+    public class RequiredAttribute : Attribute
+    {
+
+        public RequiredAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UConnector.Framework;
+
+namespace UConnector
+{
+    public interface IOperationEngine : IHaveSendRetryQueue
+    {
+        void Execute(IOperation operation);
+    }
+}

@@ -1,0 +1,7 @@
+namespace UConnector
+{
+    public interface IOperationEngineFactory
+    {
+        IOperationEngine Create();
+    }
+}

@@ -1,0 +1,6 @@
+namespace UConnector.UI
+{
+    public class UIHint
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace UConnector.Validatation
+{
+    public enum FlowType
+    {
+        Normal,
+        Batching,
+        Debatching
+    }
+}

@@ -1,0 +1,11 @@
+namespace UConnector.Server {
+	public interface IShelvedService {
+		void Start();
+
+		void Stop();
+
+		void Pause();
+
+		void Continue();
+	}
+}
