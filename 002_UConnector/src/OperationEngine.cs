@@ -9,11 +9,6 @@ using UConnector.Steps;
 
 namespace UConnector
 {
-    public interface IOperationEngine
-    {
-        void Execute(IOperation operation);
-    }
-
     public class OperationEngine : IOperationEngine, IHaveSendRetryQueue
     {
         private readonly ILog _log = LogManager.GetCurrentClassLogger();

@@ -4,6 +4,7 @@ using System.Reflection;
 using Common.Logging;
 using Topshelf;
 using UConnector.Config.Configuration;
+using UConnector.Extensions;
 
 namespace UConnector.Server {
     public class Program {
@@ -17,6 +18,7 @@ namespace UConnector.Server {
                 AppDomain.CurrentDomain.AssemblyResolve += CurrentDomainResourceResolve;
 
                 _log.Info("Calling SettingsHelper.Instance.Init().");
+                SettingsHelper.Instance.Init();
 
                 _log.Info("Setting up the HostFactory.");
                 var host = HostFactory.New(cfg => {

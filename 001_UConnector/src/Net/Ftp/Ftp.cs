@@ -44,7 +44,7 @@ namespace UConnector.Net.Ftp
 
         public void Send(IEnumerable<WorkFile> input)
         {
-            using (var client = new FtpConnection(this.Hostname, this.Username, this.Password))
+            using (var client = new FtpConnection(this.Hostname, this.Port, this.Username, this.Password))
             {
                 this._Log.Info("Opening connection.");
                 client.Open();
@@ -103,7 +103,7 @@ namespace UConnector.Net.Ftp
 
         public IEnumerable<WorkFile> Receive()
         {
-            using (var client = new FtpConnection(this.Hostname, this.Username, this.Password))
+            using (var client = new FtpConnection(this.Hostname, this.Port, this.Username, this.Password))
             {
 
                 this._Log.Info("Opening connection.");

@@ -19,7 +19,7 @@ namespace UConnector.Api.V1
     {
         internal static OperationBuilderAfterStandardStep CreateSubOperation()
         {
-            return new OperationBuilderAfterStandardStep(null);
+            return new OperationBuilderAfterStandardStep((IStep)null);
         }
 
         /// <summary>
