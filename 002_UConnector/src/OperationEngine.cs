@@ -66,11 +66,9 @@ namespace UConnector
 
             for (int i = 1; i < 99; i++)
             {
-                var retryWorkItems = SendRetryQueue.AllRetryWorkItems().ToList();
-
-                if (retryWorkItems.Any() && _retryStrategy.Retry(i))
+                if (SendRetryQueue.HasRetryWorkItems() && _retryStrategy.Retry(i))
                 {
-                    foreach (var retryWorkItem in retryWorkItems)
+                    foreach (var retryWorkItem in SendRetryQueue.AllRetryWorkItems().ToList())
                     {
                         ExecuteInternal(retryWorkItem);
                     }
@@ -103,7 +101,7 @@ namespace UConnector
 
                 foreach (var element in elements.Value)
                 {
-                    container.Add(element.InputData);
+                    container.Add((dynamic)element.InputData);
                 }
 
                 int size = elements.Key.Item2;

@@ -1,0 +1,12 @@
+using UConnector.Config;
+
+namespace UConnector.Framework
+{
+	public class OperationEngineFactory : IOperationEngineFactory
+	{
+		public IOperationEngine Create()
+		{
+			return ObjectFactory.Resolve<IOperationEngine>();
+		}
+	}
+}
