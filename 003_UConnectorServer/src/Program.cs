@@ -48,7 +48,7 @@ namespace UConnector.Server {
         private static Assembly CurrentDomainResourceResolve(object sender, ResolveEventArgs args) {
             var section = UConnectorSection.Instance;
             foreach (PathElement element in section.AssemblyPaths) {
-                var filename = Path.Combine(element.Path, args.Name);
+                var filename = Path.Combine(element.Path.ToAbsolutePath(), new AssemblyName(args.Name).Name);
 
                 var fileInfo = new FileInfo(filename + ".dll");
                 if (fileInfo.Exists) return Assembly.LoadFrom(fileInfo.FullName);

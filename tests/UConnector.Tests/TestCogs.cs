@@ -22,6 +22,8 @@ namespace UConnector.Tests
     {
         public Multiply() { Factor = 2; }
         public int Factor { get; set; }
+        public DayOfWeek Day { get; set; }
+        [Required] public string Unit { get; set; }
         public List<int> Execute(List<int> input) { return input.Select(x => x * Factor).ToList(); }
     }
 

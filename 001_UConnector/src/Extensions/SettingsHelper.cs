@@ -39,7 +39,9 @@ namespace UConnector.Extensions
         {
             ConnectionStringSettings zenvaLixConnectionString = ConfigurationManager.ConnectionStrings[ConnectionStringName];
 
-            var readOnly = typeof(ConfigurationElement).GetField("_bReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            // The read-only flag is _bReadOnly in .NET Framework and readOnly in Mono.
+            var readOnly = typeof(ConfigurationElement).GetField("_bReadOnly", flags) ?? typeof(ConfigurationElement).GetField("readOnly", flags);
             readOnly.SetValue(zenvaLixConnectionString, false);
 
             zenvaLixConnectionString.ConnectionString = connectionString.ConnectionString;

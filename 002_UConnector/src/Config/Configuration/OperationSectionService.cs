@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Reflection;
 
 namespace UConnector.Config.Configuration
 {
@@ -9,8 +10,8 @@ namespace UConnector.Config.Configuration
         private const string DEFAULT_CONNECTOR_SECTION_NAME = "operation";
         private void SaveSection(FileInfo fileInfo, OperationSection section, string sectionName)
         {
-            var config = section.CurrentConfiguration;
-            if (section.CurrentConfiguration == null)
+            var config = CurrentConfiguration(section);
+            if (config == null)
             {
                 config = LoadConfig(fileInfo);
             }
@@ -19,12 +20,25 @@ namespace UConnector.Config.Configuration
             {
                 config.Sections.Add(sectionName, section);
             }
-            else
+            else if (config.Sections[sectionName] != section)
             {
                 config.Sections.Clear();
                 config.Sections.Add(sectionName, section);
             }
+            // Mono writes only the elements changed since loading, so the schedules are touched to stay.
+            foreach (CronScheduleElement schedule in section.CronSchedules)
+            {
+                schedule.Cron = schedule.Cron;
+            }
             config.Save(ConfigurationSaveMode.Minimal, true);
+        }
+
+        // Mono has no ConfigurationElement.CurrentConfiguration; its internal Configuration is the same.
+        private static System.Configuration.Configuration CurrentConfiguration(ConfigurationSection section)
+        {
+            var property = typeof(ConfigurationElement).GetProperty("CurrentConfiguration")
+                ?? typeof(ConfigurationElement).GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance);
+            return (System.Configuration.Configuration)property.GetValue(section, null);
         }
 
         private System.Configuration.Configuration LoadConfig(FileInfo path)
