@@ -6,27 +6,4 @@ namespace UConnector.Framework
     public interface ICog
     {
     }
-
-    public interface IReceiver : ICog
-    {
-    }
-
-    public interface ISender : ICog
-    {
-    }
-
-    public interface ITransformer : ICog
-    {
-    }
-
-    public interface IDecision : ICog
-    {
-    }
-
-    /// <summary>
-    /// Receives and sends the same type, e.g. a file transfer.
-    /// </summary>
-    public interface IAdapter<T> : IReceiver<T>, ISender<T>
-    {
-    }
 }

@@ -15,4 +15,8 @@ namespace UConnector.Framework
         /// <returns>True if the input fulfills the conditions.</returns>
         bool Decide(T input);
     }
+
+    public interface IDecision : ICog
+    {
+    }
 }

@@ -11,4 +11,8 @@ namespace UConnector.Framework
         /// <returns>May not return null! Use Unit (Static.Unit)</returns>
         T Receive();
     }
+
+    public interface IReceiver : ICog
+    {
+    }
 }

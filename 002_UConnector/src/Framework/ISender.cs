@@ -7,4 +7,8 @@ namespace UConnector.Framework
     {
         void Send(T input);
     }
+
+    public interface ISender : ICog
+    {
+    }
 }

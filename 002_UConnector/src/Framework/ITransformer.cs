@@ -8,4 +8,7 @@ namespace UConnector.Framework
         TOut Execute(TIn input);
     }
 
+    public interface ITransformer : ICog
+    {
+    }
 }
