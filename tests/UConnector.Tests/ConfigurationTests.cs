@@ -22,6 +22,7 @@ namespace UConnector.Tests
             OperationFolder.WriteConfig(root, "first", type);
             OperationFolder.WriteConfig(Path.Combine(root, "sub"), "second", type, enabled: false);
             OperationFolder.WriteConfig(Path.Combine(root, "old.disabled"), "third", "Missing.Type, Missing");
+            File.WriteAllText(Path.Combine(root, "native.dll"), "not an assembly");
 
             var items = new OperationConfigurationReader().ReadOperationSectionItems(root).ToList();
 
@@ -66,11 +67,13 @@ namespace UConnector.Tests
             var root = OperationFolder.Create("Missing");
             var type = OperationFolder.Compile(root, "MissingOps");
             var file = OperationFolder.WriteConfig(root, "missing", type, "<option name=\"Factor\" value=\"4\" />");
+            File.WriteAllText(file.FullName, File.ReadAllText(file.FullName).Replace("</configuration>", "<appSettings><add key=\"kept\" value=\"yes\" /></appSettings></configuration>"));
             var section = new OperationConfigurationReader().ReadOperationSectionItems(root).Single().Section;
 
             section.AddMissingConfigurationOptions(ObjectFactory.CreateOperation(section.Type));
             new OperationSectionService().SaveSection(file, section);
 
+            Assert.Contains("<add key=\"kept\" value=\"yes\" />", File.ReadAllText(file.FullName));
             var saved = new OperationSectionService().LoadSection(file);
             Assert.Equal(new object[] { "missing", "Ops.ConfiguredOperation", "everySecond" },
                 new object[] { saved.Name, saved.Type.FullName, saved.CronSchedules.Cast<CronScheduleElement>().Single().Name });

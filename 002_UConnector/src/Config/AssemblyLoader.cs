@@ -1,7 +1,7 @@
 /*
- * Loads every .dll and .exe file in one folder into the current AppDomain and skips files whose
- * assembly full name is already loaded. It also registers an AssemblyResolve handler that answers
- * failed binds from assemblies already in the domain.
+ * Loads every managed .dll and .exe file in one folder into the current AppDomain and skips files
+ * whose assembly full name is already loaded. It also registers one AssemblyResolve handler that
+ * answers failed binds from assemblies already in the domain.
  */
 using System;
 using System.Collections.Generic;
@@ -13,18 +13,25 @@ namespace UConnector.Config
 {
     public class AssemblyLoader
     {
+        private static bool _resolveHandlerAdded;
+
         public void LoadAssembliesFromPath(string path)
         {
             var currentDomain = AppDomain.CurrentDomain;
-            // Each call subscribes one more handler, and each handler only returns assemblies that
-            // are already loaded, such as those brought in by LoadFrom below.
-            currentDomain.AssemblyResolve += (sender, eventArgs) =>
-                    {
-                        var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-                        // A prefix match lets a requested name match a longer loaded full name;
-                        // the first match wins, and null leaves the bind unresolved.
-                        return assemblies.FirstOrDefault(x => x.FullName.StartsWith(eventArgs.Name, StringComparison.OrdinalIgnoreCase));
-                    };
+            // The handler is subscribed once for all calls, and only returns assemblies that are
+            // already loaded, such as those brought in by LoadFrom below.
+            if (!_resolveHandlerAdded)
+            {
+                _resolveHandlerAdded = true;
+                currentDomain.AssemblyResolve += (sender, eventArgs) =>
+                        {
+                            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                            // A requested name matches a loaded full name that it begins up to a comma,
+                            // so a short name matches whole; the first match wins, and null leaves the
+                            // bind unresolved.
+                            return assemblies.FirstOrDefault(x => (x.FullName + ",").StartsWith(eventArgs.Name + ",", StringComparison.OrdinalIgnoreCase));
+                        };
+            }
 
             IEnumerable<string> files = Directory.GetFiles(path);
             // The extension check ignores case, so ".DLL" also matches; GetFiles lists only the
@@ -32,8 +39,8 @@ namespace UConnector.Config
             IEnumerable<string> dllFiles = files.Where(x => x.EndsWith(".dll", true, System.Globalization.CultureInfo.CurrentCulture)
                                                          || x.EndsWith(".exe", true, System.Globalization.CultureInfo.CurrentCulture));
                 
-            // The filter is lazy and runs per file during the loop, so a file that is not a
-            // managed assembly makes GetAssemblyName throw and stops loading.
+            // The filter is lazy and runs per file during the loop; a file that is not a managed
+            // assembly counts as loaded, so it is skipped.
             IEnumerable<string> notLoadedAssemblyFiles = dllFiles.Where(x => !HasLoadedAssembly(x));
             foreach (string assemblyFile in notLoadedAssemblyFiles)
             {
@@ -45,7 +52,15 @@ namespace UConnector.Config
         {
             // Reads the assembly name from the file without loading it, then compares full names
             // ignoring case.
-            AssemblyName assemblyName = AssemblyName.GetAssemblyName(assemblyFile);
+            AssemblyName assemblyName;
+            try
+            {
+                assemblyName = AssemblyName.GetAssemblyName(assemblyFile);
+            }
+            catch (BadImageFormatException)
+            {
+                return true;
+            }
             return AppDomain.CurrentDomain.GetAssemblies().Any(x => string.Equals(x.FullName, assemblyName.FullName, StringComparison.InvariantCultureIgnoreCase));
         }
     }

@@ -36,6 +36,7 @@ namespace UConnector.Config
 
             var directoryHelper = new DirectoryHelper(paths.Cast<PathElement>().Select(a=>a.Path));
             var uniqueDirectories = directoryHelper.GetUniqueDirectoryInfos();
+            configurationPaths.AddRange(uniqueDirectories.Select(dir => dir.FullName));
 
             uniqueDirectories.Select(dir => dir.GetFiles("*.config"))
                 .SelectMany(x => x).ToList().ForEach(result.Add);

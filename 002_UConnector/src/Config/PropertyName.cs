@@ -26,7 +26,7 @@ namespace UConnector.Config
             var member = expression as MemberExpression;
             if (member != null)
             {
-                if (member.Expression.NodeType == ExpressionType.MemberAccess)
+                if (member.Expression != null && member.Expression.NodeType == ExpressionType.MemberAccess)
                 {
                     return GetMemberName(member.Expression) + "." + member.Member.Name;
                 }

@@ -22,7 +22,7 @@ namespace UConnector.Config.Configuration
             }
             else if (config.Sections[sectionName] != section)
             {
-                config.Sections.Clear();
+                config.Sections.Remove(sectionName);
                 config.Sections.Add(sectionName, section);
             }
             // Mono writes only the elements changed since loading, so the schedules are touched to stay.
