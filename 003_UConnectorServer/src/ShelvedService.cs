@@ -92,6 +92,7 @@ namespace UConnector.Server {
             }
             catch (Exception ex) {
                 _log.Error(ex.Message, ex);
+                throw;
             }
         }
 
