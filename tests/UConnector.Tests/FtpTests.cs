@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using FtpLib;
 using UConnector.Api.V1;
 using UConnector.Config;
 using UConnector.IO;
@@ -97,14 +98,14 @@ namespace UConnector.Tests
         }
 
         [Fact]
-        public void SendUploadsEachFileWholeAndGoesOnAfterAFailedOne()
+        public void SendUploadsEachFileWholeAndFailsOnAFailedUpload()
         {
             var folder = _server.Folder("send");
             var ftp = new FtpAdapter();
             ftp.SetOptions(_server.Options("send"));
             var content = string.Concat(Enumerable.Repeat("0123456789", 20000));
 
-            ftp.Send(new[] { "missing/x.txt", "big.txt" }.Select(name => new WorkFile(new MemoryStream(Encoding.UTF8.GetBytes(content)), name, "here")).ToList());
+            Assert.Throws<FtpException>(() => ftp.Send(new[] { "big.txt", "missing/x.txt" }.Select(name => new WorkFile(new MemoryStream(Encoding.UTF8.GetBytes(content)), name, "here")).ToList()));
 
             Assert.Equal(new[] { "big.txt" }, Directory.GetFiles(folder).Select(Path.GetFileName));
             Assert.Equal(content, File.ReadAllText(Path.Combine(folder, "big.txt")));

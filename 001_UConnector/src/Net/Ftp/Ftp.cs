@@ -19,6 +19,7 @@ namespace UConnector.Net.Ftp
             Port = 21;
             Pattern = "*.*";
             Take = int.MaxValue;
+            DeleteFile = true;
         }
 
         public int Port { set; get; }
@@ -72,6 +73,7 @@ namespace UConnector.Net.Ftp
                     catch (FtpException e)
                     {
                         this._Log.Error(string.Format("Could not PutFile: {0}", base.Name), e);
+                        throw;
                     }
                     finally
                     {
