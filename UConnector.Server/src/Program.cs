@@ -15,7 +15,7 @@ namespace UConnector.Server {
                 _log.Info("uConnector starting ...");
 
                 _log.Info("Setting AssemblyResolve event handler.");
-                AppDomain.CurrentDomain.AssemblyResolve += CurrentDomainResourceResolve;
+                AppDomain.CurrentDomain.AssemblyResolve += CurrentDomainAssemblyResolve;
 
                 _log.Info("Calling SettingsHelper.Instance.Init().");
                 SettingsHelper.Instance.Init();
@@ -45,7 +45,7 @@ namespace UConnector.Server {
             }
         }
 
-        private static Assembly CurrentDomainResourceResolve(object sender, ResolveEventArgs args) {
+        private static Assembly CurrentDomainAssemblyResolve(object sender, ResolveEventArgs args) {
             var section = UConnectorSection.Instance;
             foreach (PathElement element in section.AssemblyPaths) {
                 var filename = Path.Combine(element.Path.ToAbsolutePath(), new AssemblyName(args.Name).Name);

@@ -154,8 +154,8 @@ namespace UConnector
         {
             foreach (var sub in (IEnumerable) workItem.InputData)
             {
-                var workItem2 = new WorkItem(sub, workItem.Step.NextStep, workItem.Meta);
-                ExecuteInternal(workItem2);
+                var subWorkItem = new WorkItem(sub, workItem.Step.NextStep, workItem.Meta);
+                ExecuteInternal(subWorkItem);
             }
         }
 

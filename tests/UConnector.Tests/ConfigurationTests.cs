@@ -90,7 +90,7 @@ namespace UConnector.Tests
         public void AssembliesAreFoundInAssemblyPathsAndLoadedOnesByName()
         {
             OperationFolder.Compile("Libraries".ToAbsolutePath(), "ResolvedOps");
-            var resolve = typeof(Program).GetMethod("CurrentDomainResourceResolve", BindingFlags.NonPublic | BindingFlags.Static);
+            var resolve = typeof(Program).GetMethod("CurrentDomainAssemblyResolve", BindingFlags.NonPublic | BindingFlags.Static);
             var found = (Assembly)resolve.Invoke(null, new object[] { null, new ResolveEventArgs("ResolvedOps, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null") });
             Assert.Equal("ResolvedOps", found.GetName().Name);
 

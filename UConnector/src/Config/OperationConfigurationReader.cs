@@ -21,7 +21,7 @@ namespace UConnector.Config
         /// Finds and loads all operation configurations.
         /// </summary>
         /// <returns>OperationSections.</returns>
-        [Obsolete("Use ReadOperationSecionItems instead.")]
+        [Obsolete("Use ReadOperationSectionItems instead.")]
         public IEnumerable<OperationSectionItem> GetOperationConfigurations()
         {
             var paths = UConnectorSection.Instance.TaskPaths;
@@ -47,10 +47,10 @@ namespace UConnector.Config
             }
 
             var retval = new List<OperationSectionItem>();
-            var configus = new OperationSectionService();
+            var sectionService = new OperationSectionService();
             foreach (var r in result)
             {
-                OperationSection conf = configus.LoadSection(r);
+                OperationSection conf = sectionService.LoadSection(r);
                 var opsItem = new OperationSectionItem(r, conf);
                 retval.Add(opsItem);
             }
@@ -73,10 +73,10 @@ namespace UConnector.Config
             result.AddRange(RecursiveGetOperationsConfiguration(configurationDirectory));
 
             var retval = new List<OperationSectionItem>();
-            var configus = new OperationSectionService();
+            var sectionService = new OperationSectionService();
             foreach (var r in result)
             {
-                OperationSection conf = configus.LoadSection(r);
+                OperationSection conf = sectionService.LoadSection(r);
                 var opsItem = new OperationSectionItem(r, conf);
                 retval.Add(opsItem); 
             }

@@ -337,14 +337,14 @@ namespace UConnector.Api.V1
         {
             // Creates a new sender for each built operation through its parameterless constructor.
             var sender = new TSender();
-            var stepInternal = new SendStep(sender);
+            var sendStep = new SendStep(sender);
 
             // Appends three steps in this order: AddToSendQueueStep, the SendStep, then
             // RemoveFromSendQueueStep. Both queue steps are closed over the sender's output type,
             // so the last step appended is the remove step, not the sender.
-            @this.Set(CreateAddToSendRetryQueueStep(stepInternal));
-            @this.Set(stepInternal);
-            @this.Set(CreateRemoveFromSendRetryQueueStep(stepInternal));
+            @this.Set(CreateAddToSendRetryQueueStep(sendStep));
+            @this.Set(sendStep);
+            @this.Set(CreateRemoveFromSendRetryQueueStep(sendStep));
 
             return new OperationBuilderAfterSendStep<TSender>(@this);
         }
@@ -356,11 +356,11 @@ namespace UConnector.Api.V1
         {
             // Uses the same three-step bracket as Send<TSender>, but with a sender the caller
             // created.
-            var stepInternal = new SendStep(sender);
+            var sendStep = new SendStep(sender);
 
-            @this.Set(CreateAddToSendRetryQueueStep(stepInternal));
-            @this.Set(stepInternal);
-            @this.Set(CreateRemoveFromSendRetryQueueStep(stepInternal));
+            @this.Set(CreateAddToSendRetryQueueStep(sendStep));
+            @this.Set(sendStep);
+            @this.Set(CreateRemoveFromSendRetryQueueStep(sendStep));
 
             return new OperationBuilderAfterSendStep(@this);
         }
@@ -372,9 +372,9 @@ namespace UConnector.Api.V1
         /// </summary>
         private static IStep CreateAddToSendRetryQueueStep(SendStep step)
         {
-            InputOutputInfo maybeInfo = step.GetCog().GetInputOutputInfo().First();
+            InputOutputInfo info = step.GetCog().GetInputOutputInfo().First();
             Type stepType = typeof(AddToSendQueueStep<>);
-            Type genericStepType = stepType.MakeGenericType(maybeInfo.Out);
+            Type genericStepType = stepType.MakeGenericType(info.Out);
             IStep instance = (IStep)Activator.CreateInstance(genericStepType);
             return instance;
         }
@@ -385,9 +385,9 @@ namespace UConnector.Api.V1
         /// </summary>
         private static IStep CreateRemoveFromSendRetryQueueStep(SendStep step)
         {
-            InputOutputInfo maybeInfo = step.GetCog().GetInputOutputInfo().First();
+            InputOutputInfo info = step.GetCog().GetInputOutputInfo().First();
             Type stepType = typeof(RemoveFromSendQueueStep<>);
-            Type genericStepType = stepType.MakeGenericType(maybeInfo.Out);
+            Type genericStepType = stepType.MakeGenericType(info.Out);
             IStep instance = (IStep)Activator.CreateInstance(genericStepType);
             return instance;
         }

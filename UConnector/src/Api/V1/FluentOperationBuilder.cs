@@ -44,9 +44,9 @@ namespace UConnector.Api.V1
         {
             // First throws if the receiver reports no input/output pair; for example, Out string
             // gives DataPersistorStep<string>.
-            InputOutputInfo maybeInfo = step.GetCog().GetInputOutputInfo().First();
+            InputOutputInfo info = step.GetCog().GetInputOutputInfo().First();
             Type stepType = typeof(DataPersistorStep<>);
-            Type genericStepType = stepType.MakeGenericType(maybeInfo.Out);
+            Type genericStepType = stepType.MakeGenericType(info.Out);
             IStep instance = (IStep)Activator.CreateInstance(genericStepType);
             return instance;
         }

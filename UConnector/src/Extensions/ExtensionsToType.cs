@@ -19,9 +19,7 @@ namespace UConnector.Extensions
         public static bool ContainsDefaultConstructor(this Type input)
         {
 
-            var isDefaultConstructorAvailable = input.GetConstructor(Type.EmptyTypes);
-
-            return (isDefaultConstructorAvailable != null);
+            return input.GetConstructor(Type.EmptyTypes) != null;
         }
 
 
