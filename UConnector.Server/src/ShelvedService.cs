@@ -23,7 +23,7 @@ namespace UConnector.Server {
 
         public ShelvedService() {
             _scheduler = StdSchedulerFactory.GetDefaultScheduler();
-            _validater = UConnector.Config.ObjectFactory.Resolve<OperationValidater>();
+            _validater = ObjectFactory.Resolve<OperationValidater>();
         }
 
         public void Dispose() {

@@ -18,7 +18,7 @@ namespace UConnector.Server {
             try {
                 log.InfoFormat("{0} of {1}", context.Trigger.JobKey.Name, context.Trigger.Key.Name);
                 var engine = EngineFactory.Create();
-                ((IHaveSendRetryQueue)engine).SendRetryQueue = SendRetryQueueFactory.Create();
+                engine.SendRetryQueue = SendRetryQueueFactory.Create();
                 engine.Execute(Operation);
             }
             catch (Exception ex) {

@@ -92,7 +92,6 @@ namespace UConnector
 
             foreach (var elements in toExecute)
             {
-                IList<WorkItem> _;
                 _batchingQueue.TryRemove(elements.Key, out _);
 
                 var toList = typeof(List<>)

@@ -64,10 +64,7 @@ namespace UConnector.Extensions
         {
             var stepType = step.GetType();
 
-            var internalStepAttribute = stepType.GetCustomAttributes(typeof(InternalStepAttribute), true);
-
-            var isInternalStep = (internalStepAttribute.Length == 1);
-            return isInternalStep;
+            return stepType.GetCustomAttributes(typeof(InternalStepAttribute), true).Length == 1;
         }
 
 

@@ -20,7 +20,7 @@ namespace UConnector.Steps
         /// <param name="trueStep">Step to be taken when decision results are true</param>
         public DecisionStep(IStep trueStep)
         {
-            _Decision = new T() as IDecision;
+            _Decision = new T();
             TrueStep = trueStep;
         }
 
@@ -55,7 +55,7 @@ namespace UConnector.Steps
             IStep nextStep = result ? TrueStep : NextStep;
 
 
-            return new WorkItem((dynamic)workItem.InputData, nextStep, _Decision.GetMetadata(), workItem.Meta);
+            return new WorkItem(workItem.InputData, nextStep, _Decision.GetMetadata(), workItem.Meta);
         }
         #endregion
 

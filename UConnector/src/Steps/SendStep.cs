@@ -35,7 +35,7 @@ namespace UConnector.Steps
             _Sender.SetMetadata(workItem.Meta);
             
             ((dynamic)_Sender).Send((dynamic)workItem.InputData);
-            return new WorkItem((dynamic)workItem.InputData, NextStep, _Sender.GetMetadata(), workItem.Meta);
+            return new WorkItem(workItem.InputData, NextStep, _Sender.GetMetadata(), workItem.Meta);
         }
 
         public IEnumerable<IStep> GetSteps()

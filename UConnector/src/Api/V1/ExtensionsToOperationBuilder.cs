@@ -375,8 +375,7 @@ namespace UConnector.Api.V1
             InputOutputInfo info = step.GetCog().GetInputOutputInfo().First();
             Type stepType = typeof(AddToSendQueueStep<>);
             Type genericStepType = stepType.MakeGenericType(info.Out);
-            IStep instance = (IStep)Activator.CreateInstance(genericStepType);
-            return instance;
+            return (IStep)Activator.CreateInstance(genericStepType);
         }
 
         /// <summary>
@@ -388,8 +387,7 @@ namespace UConnector.Api.V1
             InputOutputInfo info = step.GetCog().GetInputOutputInfo().First();
             Type stepType = typeof(RemoveFromSendQueueStep<>);
             Type genericStepType = stepType.MakeGenericType(info.Out);
-            IStep instance = (IStep)Activator.CreateInstance(genericStepType);
-            return instance;
+            return (IStep)Activator.CreateInstance(genericStepType);
         }
 
         /// <summary>

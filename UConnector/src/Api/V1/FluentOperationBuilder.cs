@@ -47,8 +47,7 @@ namespace UConnector.Api.V1
             InputOutputInfo info = step.GetCog().GetInputOutputInfo().First();
             Type stepType = typeof(DataPersistorStep<>);
             Type genericStepType = stepType.MakeGenericType(info.Out);
-            IStep instance = (IStep)Activator.CreateInstance(genericStepType);
-            return instance;
+            return (IStep)Activator.CreateInstance(genericStepType);
         }
     }
 }

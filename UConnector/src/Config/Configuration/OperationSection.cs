@@ -51,10 +51,9 @@ namespace UConnector.Config.Configuration
         public Dictionary<string, List<Option>> GetConfiguration()
         {
             var dict = new Dictionary<string, List<Option>>();
-            List<Option> list;
             foreach (ConfigElement config in Configs)
             {
-                list = new List<Option>();
+                var list = new List<Option>();
                 foreach (OptionElement option in config.Options)
                 {
                     if (option.IsUsed)
@@ -70,10 +69,9 @@ namespace UConnector.Config.Configuration
         public void AddMissingConfigurationOptions(IOperation operation)
         {
             IEnumerable<IConfigurable> list = operation.GetConfiguration();
-            ConfigElement configElement;
             foreach (var item in list)
             {
-                configElement = Configs.AddOrGet(item.Name);
+                var configElement = Configs.AddOrGet(item.Name);
                 foreach (var option in item.GetConfiguableOptions())
                 {
                     configElement.Options.AddOrGet(option.Name, false);

@@ -15,22 +15,21 @@ namespace UConnector.Framework.Impl
 		public IDictionary<string, object> QueueData(object input, IStep step)
 		{
 			var id = Guid.NewGuid();
-			var data = new QueueEntry((dynamic)input, step, id);
+			var data = new QueueEntry(input, step, id);
 			lock(_listLock)
 			{
 				_list.Add(data);
 				_log.DebugFormat("QueueData called. Added data with id '{0}'. Queue now holds {1} entries.",id,_list.Count);
 			}
-			var ret = new Dictionary<string, object>
+			return new Dictionary<string, object>
 				{
 					{MetadataIdentifier, id}
 				};
-			return ret;
 		}
 
 		public void DequeueData(IDictionary<string, object> metadata)
 		{
-			var id = ((Guid)metadata[MetadataIdentifier]);
+			var id = (Guid)metadata[MetadataIdentifier];
 			lock(_listLock)
 			{
 				var item = _list.FirstOrDefault(x => x.Id == id);

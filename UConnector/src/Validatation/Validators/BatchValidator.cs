@@ -39,15 +39,13 @@ namespace UConnector.Validatation.Validators
 
         private void ValidateBatchSteps(IStep currentStep, FlowType currentStepValue)
         {
-            FlowType temp;
             foreach (var step in currentStep.GetSteps())
             {
                 if (step == null)
                 {
                     continue;
                 }
-                temp = GetBatchStepValue(step, currentStepValue);
-                ValidateBatchSteps(step, temp);
+                ValidateBatchSteps(step, GetBatchStepValue(step, currentStepValue));
             }
         }
     }
