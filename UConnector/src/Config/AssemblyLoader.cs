@@ -26,9 +26,9 @@ namespace UConnector.Config
                 currentDomain.AssemblyResolve += (sender, eventArgs) =>
                         {
                             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-                            // A requested name matches a loaded full name that it begins up to a comma,
-                            // so a short name matches whole; the first match wins, and null leaves the
-                            // bind unresolved.
+                            // A loaded full name matches if it is the requested name or starts with it
+                            // and a comma, so a short name matches only whole; the first match wins,
+                            // and null leaves the bind unresolved.
                             return assemblies.FirstOrDefault(x => (x.FullName + ",").StartsWith(eventArgs.Name + ",", StringComparison.OrdinalIgnoreCase));
                         };
             }
